@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// No members here.
+/// </summary>
+public class SpriteHelper : MonoBehaviour
+{
+
+}
