@@ -11,4 +11,9 @@ public static class Vector3Ext
     /// Keeps three components but zeroes height: (1, 2, 3) becomes (1, 0, 3).
     /// </summary>
     public static Vector3 ExcludeY(this Vector3 vec) => new(vec.x, 0.0f, vec.z);
+
+    /// <summary>
+    /// Lays a ground-plane vector back on the ground: (1, 3) becomes (1, 0, 3).
+    /// </summary>
+    public static Vector3 XZProj(this Vector2 vec) => new(vec.x, 0.0f, vec.y);
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Audio;
 
 /// <summary>
 /// Drivable vehicle holding at most one walking driver, who is hidden while inside and restored on
