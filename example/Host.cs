@@ -294,12 +294,12 @@ public class Host
     {
         foreach (var (field, value) in values)
         {
-            var type = target.GetType();
-            while (type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
+            FieldInfo info = null;
+            for (var type = target.GetType(); info == null; type = type.BaseType)
             {
-                type = type.BaseType;
+                info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             }
-            type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+            info.SetValue(target, value);
         }
         return target;
     }
