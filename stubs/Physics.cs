@@ -150,13 +150,14 @@ namespace UnityEngine
                 body.transform.position += body.velocity * Time.fixedDeltaTime;
 
             var spheres = Object.FindObjectsOfType<SphereCollider>();
+            var hasBody = spheres.Select(sphere => (bool)sphere.attachedRigidbody).ToArray();
             var touching = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < spheres.Length; ++i)
             {
                 for (int j = i + 1; j < spheres.Length; ++j)
                 {
                     var (a, b) = (spheres[i], spheres[j]);
-                    if (!(a.isTrigger || b.isTrigger) || !(a.attachedRigidbody || b.attachedRigidbody)
+                    if (!(a.isTrigger || b.isTrigger) || !(hasBody[i] || hasBody[j])
                         || Vector3.Distance(a.transform.position, b.transform.position) >= a.radius + b.radius)
                         continue;
                     var message = s_Touching.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";
