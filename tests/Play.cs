@@ -25,11 +25,7 @@ internal static class Play
     /// </summary>
     public static Host Level(int seed, int players = 2)
     {
-        var host = new Host(seed);
-        for (var p = 1; p <= players; ++p)
-        {
-            host.Run($"join P{p}");
-        }
+        var host = Game(seed, Enumerable.Range(1, players).Select(p => $"join P{p}").ToArray());
         host.Run("press 1 Start", "wait 0.1");
         return host;
     }
