@@ -34,7 +34,9 @@ public class CarSpawner : MonoBehaviour
         if (other.CompareTag("AutonomousVehicle"))
         {
             //Get the CarAI component if it's on this object, if it isn't either than it should be on the parent :/
-            var carAI = other.GetComponent<CarAI>() ?? other.GetComponentInParent<CarAI>();
+            var carAI = other.GetComponent<CarAI>();
+            if (carAI == null)
+                carAI = other.GetComponentInParent<CarAI>();
             // A car counts as stuck once its WaitTime exceeds one spawn interval. The event
             // repeats every physics step while that holds.
             if (carAI != null && carAI.WaitTime > _interval)

@@ -46,9 +46,9 @@ public class GameStateController : MonoBehaviour
         
         EventManager.Instance.AddListener<CarWaitingInSpawnAreaEvent>((e) =>
             {
-                // Stuck cars raise the event every physics step, so this flag keeps a second
+                // Stuck cars raise the event every physics step, so these flags keep a second
                 // sequence from starting.
-                if (!InLoseSequence)
+                if (!InLoseSequence && !InWinSequence)
                 {
                     StartCoroutine(Instance.LoseSequence());
                 }
@@ -58,7 +58,7 @@ public class GameStateController : MonoBehaviour
         EventManager.Instance.AddListener<CarDespawnEvent>((e) =>
         {
             // The counter is incremented before the comparison.
-            if (++_carsDespawned > _requiredCars && !InWinSequence)
+            if (++_carsDespawned > _requiredCars && !InWinSequence && !InLoseSequence)
             {
                 StartCoroutine(WinSequence());
             }
@@ -90,7 +90,8 @@ public class GameStateController : MonoBehaviour
     IEnumerator WinSequence()
     {
         Debug.Log("You win!");
-        // Cleared before the wait, so the count for the next level starts at zero.
+        // Cleared before the wait, and again as the next level loads, so the cars removed during the
+        // wait do not count toward it.
         _carsDespawned = 0;
         InWinSequence = true;
         yield return new WaitForSeconds(3.0f);
@@ -129,6 +130,7 @@ public class GameStateController : MonoBehaviour
         // PlayMusic does not restart a clip that is already playing, so the music runs on across
         // levels.
         PlayBGM();
+        _carsDespawned = 0;
         SceneManager.LoadScene(LevelNames[_currentLevel], LoadSceneMode.Single);
     }
     

@@ -42,6 +42,7 @@ public class PlayerController : MonoBehaviour
             // values.
             m_PossessedPawn.SteeringYoke = Vector2.zero;
             m_PossessedPawn.Throttle = 0;
+            m_PossessedPawn.ApparatusYoke = Vector2.zero;
             m_PossessedPawn.OwningPlayerIndex = 0;
         }
 

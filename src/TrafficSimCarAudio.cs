@@ -58,6 +58,6 @@ public class TrafficSimCarAudio : MonoBehaviour
         m_RigidBody = GetComponent<Rigidbody>();
         m_VechPhysics = GetComponent<TrafficSimulation.VehiclePhysics>();
         // The clip is picked once, so each car keeps one engine sound.
-        m_EngineAudioLoop = m_AudioSettings.EngineLoops?.RandomClip;
+        m_EngineAudioLoop = m_AudioSettings ? m_AudioSettings.EngineLoops?.RandomClip : null;
     }
 }

@@ -88,11 +88,13 @@ public class WalkingPawn : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs again each time the pawn is reactivated after leaving a vehicle.
+    /// Runs again each time the pawn is reactivated after leaving a vehicle, so the handler is
+    /// removed before it is added.
     /// </summary>
     void OnEnable()
     {
         m_PawnControl = GetComponent<PawnControl>();
+        m_PawnControl.OnUseRequested -= OnUseRequested;
         m_PawnControl.OnUseRequested += OnUseRequested;
 
         m_RigidBody = GetComponent<Rigidbody>();

@@ -84,4 +84,38 @@ public class FlowTests
         Assert.Single(Regex.Matches(log, "You lose!"));
         Assert.Equal("Frontend", host.Scene);
     }
+
+    [Fact]
+    public void ANewGameAfterALossCountsItsCarsAfresh()
+    {
+        var host = Play.Level(1, 1);
+        var removed = 0;
+        EventManager.Instance.AddListener<CarDespawnEvent>(e => ++removed);
+        Play.Until(host, () => removed == 2);
+        Play.Board(host, "Dump Truck");
+        host.Run("hold 1 Throttle 1", "wait 1.8", "hold 1 Throttle 0");
+        Play.Until(host, () => host.Scene == "Frontend", 10);
+        host.Run("join PadB", "press 2 Start");
+        var lost = removed;
+        Play.Until(host, () => removed == lost + 3);
+        host.Run("wait 0.1");
+        Assert.Equal("Level1", host.Scene);
+        Assert.Null(Play.Find("Win Message"));
+    }
+
+    [Fact]
+    public void ACarStuckDuringTheWinWaitDoesNotAlsoLose()
+    {
+        var host = Play.Level(1, 1);
+        var removed = 0;
+        EventManager.Instance.AddListener<CarDespawnEvent>(e => ++removed);
+        Play.Board(host, "Dump Truck");
+        Play.Until(host, () => removed == 3);
+        // Parks the truck in front of the car spawner before the next car leaves it.
+        host.Run("hold 1 Throttle 1", "wait 1.8", "hold 1 Throttle 0");
+        var log = Play.Log(() => Play.Until(host, () => host.Scene == "Level2", 10));
+        Assert.DoesNotContain("You lose!", log);
+        host.Run("wait 3.5");
+        Assert.Equal("Level2", host.Scene);
+    }
 }

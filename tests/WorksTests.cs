@@ -67,6 +67,22 @@ public class WorksTests
     }
 
     [Fact]
+    public void AfterLeavingAVehicleUseBoardsOnlyOneOfTwoInReach()
+    {
+        var host = Play.Level(1, 1);
+        var roller = Play.Find("Roller");
+        host.Run("press 1 Use", "wait 0.1", "press 1 Use", "wait 0.1");
+        // Parks the roller beside the truck; the worker walks round to face the gap between their fronts.
+        roller.transform.position = new Vector3(-14.4f, 0, 8);
+        host.Run("hold 1 Steer 0 -1", "wait 0.14", "hold 1 Steer -1 0", "wait 0.12", "hold 1 Steer 0 1", "wait 0.02", "hold 1 Steer 0 0", "wait 0.1");
+        host.Run("press 1 Use", "wait 0.1");
+        var vehicles = new[] { Play.Find("Dump Truck"), roller };
+        Assert.Contains(Play.Pawn(host, 1).gameObject, vehicles);
+        // A vehicle's engine runs while it has a driver.
+        Assert.Single(vehicles, vehicle => vehicle.transform.FindRecursive("Engine").GetComponent<AudioSource>().isPlaying);
+    }
+
+    [Fact]
     public void ThrottleAndSteerDriveTheTruckWithItsWheelsAndThePlayersEngineLoop()
     {
         var host = Play.Level(1, 1);
