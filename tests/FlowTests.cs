@@ -72,8 +72,7 @@ public class FlowTests
     {
         var host = Play.Level(1, 1);
         Play.Board(host, "Dump Truck");
-        // Parks the truck on the lane in front of the car spawner.
-        host.Run("hold 1 Throttle 1", "wait 1.8", "hold 1 Throttle 0");
+        Play.ParkTruck(host);
         var log = Play.Log(() =>
         {
             Play.Until(host, () => Play.Find("Lose Message") != null, 10);
@@ -93,7 +92,7 @@ public class FlowTests
         EventManager.Instance.AddListener<CarDespawnEvent>(e => ++removed);
         Play.Until(host, () => removed == 2);
         Play.Board(host, "Dump Truck");
-        host.Run("hold 1 Throttle 1", "wait 1.8", "hold 1 Throttle 0");
+        Play.ParkTruck(host);
         Play.Until(host, () => host.Scene == "Frontend", 10);
         host.Run("join PadB", "press 2 Start");
         var lost = removed;
@@ -111,8 +110,8 @@ public class FlowTests
         EventManager.Instance.AddListener<CarDespawnEvent>(e => ++removed);
         Play.Board(host, "Dump Truck");
         Play.Until(host, () => removed == 3);
-        // Parks the truck in front of the car spawner before the next car leaves it.
-        host.Run("hold 1 Throttle 1", "wait 1.8", "hold 1 Throttle 0");
+        // Parked before the next car leaves the spawner.
+        Play.ParkTruck(host);
         var log = Play.Log(() => Play.Until(host, () => host.Scene == "Level2", 10));
         Assert.DoesNotContain("You lose!", log);
         host.Run("wait 3.5");

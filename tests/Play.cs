@@ -43,6 +43,11 @@ internal static class Play
         return Enumerable.Range(1, host.Players.Count).First(p => Pawn(host, p).name == vehicle);
     }
 
+    /// <summary>
+    /// Player 1, driving the truck from where it stands, parks it on the lane in front of the car spawner.
+    /// </summary>
+    public static void ParkTruck(Host host) => host.Run("hold 1 Throttle 1", "wait 1.8", "hold 1 Throttle 0");
+
     public static PawnControl Pawn(Host host, int player) => host.Players[player - 1].GetComponent<PlayerController>().PossessedPawn;
 
     public static GameObject Find(string name) => Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == name)?.gameObject;
