@@ -22,7 +22,7 @@ public class CarSpawner : MonoBehaviour
     {
         // The interval is applied again each frame so inspector edits take effect while playing.
         _timer.SetLength(_interval);
-        _timer.U(Time.deltaTime);
+        _timer.Tick(Time.deltaTime);
         if (_timer.ResetIfExpired())
         {
             _pool.Get(transform.position, transform.rotation, _carParent);

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Manual timer advanced by U; an optional callback fires once per expiry until Reset.
+/// Manual timer advanced by Tick; an optional callback fires once per expiry until Reset.
 /// </summary>
 public class UpdateTimer
 {
@@ -29,7 +29,7 @@ public class UpdateTimer
         Length = l;
     }
 
-    public void U(float dt)
+    public void Tick(float dt)
     {
         // Negative dt or scale can push Time below zero; IsNegative reports that.
         Time += dt * timeScale;
@@ -80,7 +80,7 @@ public class UpdateTimer
 
     public void AlmostExpire()
     {
-        // Leaves the timer just short of expiry, so the next U call with any real step expires it.
+        // Leaves the timer just short of expiry, so the next Tick call with any real step expires it.
         Time = Length - 0.0001f;
     }
 

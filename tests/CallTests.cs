@@ -23,14 +23,14 @@ public class CallTests
     {
         var calls = 0;
         var timer = new UpdateTimer(1f, () => ++calls);
-        timer.U(0.5f);
+        timer.Tick(0.5f);
         Assert.False(timer.ResetIfExpired());
-        timer.U(0.5f);
-        timer.U(0.5f);
+        timer.Tick(0.5f);
+        timer.Tick(0.5f);
         Assert.Equal(1, calls);
         Assert.True(timer.ResetIfExpired());
         Assert.Equal(0f, timer.Time);
-        timer.U(1f);
+        timer.Tick(1f);
         Assert.Equal(2, calls);
     }
 
@@ -39,15 +39,15 @@ public class CallTests
     {
         var timer = new UpdateTimer(2f);
         timer.SetTimeScale(0.5f);
-        timer.U(2f);
+        timer.Tick(2f);
         Assert.Equal(0.5f, timer.NormalisedTime());
         timer.AlmostExpire();
         Assert.False(timer.IsExpired());
-        timer.U(0.001f);
+        timer.Tick(0.001f);
         Assert.True(timer.IsExpired());
         Assert.Equal(1f, timer.NormalisedTime());
         timer.Reset();
-        timer.U(-1f);
+        timer.Tick(-1f);
         Assert.True(timer.IsNegative());
         timer.Expire();
         Assert.True(timer.ResetIfExpired());
