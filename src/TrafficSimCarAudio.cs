@@ -19,7 +19,7 @@ public class TrafficSimCarAudio : MonoBehaviour
     /// The full name is needed because the global VehiclePhysics asset type would otherwise be
     /// chosen over the imported one.
     /// </summary>
-    private TrafficSimulation.VehiclePhysics m_VechPhysics;
+    private TrafficSimulation.VehiclePhysics m_VehiclePhysics;
 
     private AudioClip                       m_EngineAudioLoop;
 
@@ -41,10 +41,10 @@ public class TrafficSimCarAudio : MonoBehaviour
         // Speed as a fraction of top speed: 5 at a top speed of 10 gives 0.5. The magnitude is
         // never negative, so only the curve from 0 upward is used. A top speed of 0 gives infinity
         // or NaN, not an exception.
-        var calculatedVelocity = m_RigidBody.velocity.magnitude / m_VechPhysics.Topspeed;
+        var speedRatio = m_RigidBody.velocity.magnitude / m_VehiclePhysics.Topspeed;
         
         
-        m_EngineAudioSource.pitch = m_AudioSettings.EnginePitchShift.Evaluate(calculatedVelocity);
+        m_EngineAudioSource.pitch = m_AudioSettings.EnginePitchShift.Evaluate(speedRatio);
     }
 
     private void FixedUpdate()
@@ -56,7 +56,7 @@ public class TrafficSimCarAudio : MonoBehaviour
     {
         m_EngineAudioSource = GetComponent<AudioSource>();
         m_RigidBody = GetComponent<Rigidbody>();
-        m_VechPhysics = GetComponent<TrafficSimulation.VehiclePhysics>();
+        m_VehiclePhysics = GetComponent<TrafficSimulation.VehiclePhysics>();
         // The clip is picked once, so each car keeps one engine sound.
         m_EngineAudioLoop = m_AudioSettings ? m_AudioSettings.EngineLoops?.RandomClip : null;
     }

@@ -157,8 +157,8 @@ public class VehiclePawn : MonoBehaviour
             {
                 // 0 to 1 share of the top speed for the current direction; turning scales with it,
                 // so slow vehicles turn less.
-                var facingRatio = m_Speed > 0 ? m_Speed / m_PhysicsSettings.MaxVelocity : -(m_Speed / m_PhysicsSettings.MaxReverseVelocity);
-                m_RigidBody.MoveRotation(m_RigidBody.rotation * Quaternion.AngleAxis(facingRatio * m_TurnSpeed * Time.fixedDeltaTime, Vector3.up));
+                var speedRatio = m_Speed > 0 ? m_Speed / m_PhysicsSettings.MaxVelocity : -(m_Speed / m_PhysicsSettings.MaxReverseVelocity);
+                m_RigidBody.MoveRotation(m_RigidBody.rotation * Quaternion.AngleAxis(speedRatio * m_TurnSpeed * Time.fixedDeltaTime, Vector3.up));
             }
         }
     }
@@ -182,9 +182,9 @@ public class VehiclePawn : MonoBehaviour
         }
         
         // Same 0 to 1 speed share as in Move, used to pick the engine pitch from the curve.
-        var facingRatio = m_Speed > 0 ? m_Speed / m_PhysicsSettings.MaxVelocity : -(m_Speed / m_PhysicsSettings.MaxReverseVelocity);
+        var speedRatio = m_Speed > 0 ? m_Speed / m_PhysicsSettings.MaxVelocity : -(m_Speed / m_PhysicsSettings.MaxReverseVelocity);
 
-        m_EngineAudioSource.pitch = m_AudioSettings.EnginePitchShift.Evaluate(facingRatio);
+        m_EngineAudioSource.pitch = m_AudioSettings.EnginePitchShift.Evaluate(speedRatio);
     }
 
     private void PlayEnterSound()
