@@ -10,7 +10,7 @@ public class CharacterSelectionSpawn : MonoBehaviour
 
     private void Awake()
     {
-        var playerPrefab = Instantiate(m_PlayerPrefabs.RandomSelect, transform);
+        Instantiate(m_PlayerPrefabs.RandomSelect, transform);
         
         //We don't need this anymore since we spawned our player character.
         Destroy(this);

@@ -49,7 +49,7 @@ public class HazardPopulator : MonoBehaviour
     {
         // Random yaw only, in whole degrees from 0 to 359, so gravel piles look varied but stay
         // flat.
-        var newGravel = Instantiate(_gravelPrefab, gravelDropWaypoint.position
+        Instantiate(_gravelPrefab, gravelDropWaypoint.position
             , Quaternion.Euler(0, Random.Range(0, 360), 0)
             , transform);
     }
@@ -70,7 +70,7 @@ public class HazardPopulator : MonoBehaviour
 
     void RockfallAt(Vector3 freeHazardWaypoint)
     {
-        var newRockfallItem = Instantiate(_rockfallPrefab, freeHazardWaypoint, Quaternion.identity
+        Instantiate(_rockfallPrefab, freeHazardWaypoint, Quaternion.identity
             , transform);
     }
 

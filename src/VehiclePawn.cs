@@ -109,7 +109,7 @@ public class VehiclePawn : MonoBehaviour
 
         var newTurnSpeed = Steer * m_PhysicsSettings.MaxAngularVelocity;
 
-        var newTurnAccel = (float)Mathf.Abs(Steer) * m_PhysicsSettings.TurnAcceleration;
+        var newTurnAccel = Mathf.Abs(Steer) * m_PhysicsSettings.TurnAcceleration;
 
         // Changing direction or easing off adds braking on top of acceleration so the turn unwinds
         // faster.
