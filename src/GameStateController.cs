@@ -90,9 +90,6 @@ public class GameStateController : MonoBehaviour
     IEnumerator WinSequence()
     {
         Debug.Log("You win!");
-        // Cleared before the wait, and again as the next level loads, so the cars removed during the
-        // wait do not count toward it.
-        _carsDespawned = 0;
         InWinSequence = true;
         yield return new WaitForSeconds(3.0f);
         //Screen would be displayed for a while here
@@ -130,6 +127,8 @@ public class GameStateController : MonoBehaviour
         // PlayMusic does not restart a clip that is already playing, so the music runs on across
         // levels.
         PlayBGM();
+        // Every level, also the first after a loss, counts its cars from zero; cars removed during
+        // the win wait do not count toward the next.
         _carsDespawned = 0;
         SceneManager.LoadScene(LevelNames[_currentLevel], LoadSceneMode.Single);
     }
